@@ -1,0 +1,10 @@
+namespace Core.Pooling
+{
+    /// <summary>
+    /// Clear is for resetting an instance before another user gets it from the pool.
+    /// </summary>
+    public interface IPoolable
+    {
+        void Clear();
+    }
+}
