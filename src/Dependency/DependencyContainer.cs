@@ -12,7 +12,7 @@ namespace Core.Dependency
     /// by the custom or standard DependencyInjection.ConstructInstance.
     /// It also creates instances by injecting dependencies.
     /// </summary>
-    public sealed class DependencyContainer : IDependencyContainer
+    public sealed class DependencyContainer : IDependencyContainer, IDisposable
     {
         /// <summary>
         /// Null for a root container. When set, failed lookups fall back to this parent, and it

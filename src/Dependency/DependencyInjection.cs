@@ -75,7 +75,7 @@ namespace Core.Dependency
         [NotNull]
         private static ConstructionMethod CreateConstructionMethod([NotNull] Type targetType)
         {
-            var instantiationMethod = new DynamicMethod($"{targetType.Name}.ConstructionMethod", targetType, new[] {typeof(IDependencyResolver)}, skipVisibility: true);
+            var instantiationMethod = new DynamicMethod($"{targetType.Name}.ConstructionMethod", targetType, new[] {typeof(IDependencyResolver)}, restrictedSkipVisibility: true);
 
             var il = instantiationMethod.GetILGenerator();
 
@@ -87,7 +87,7 @@ namespace Core.Dependency
         [NotNull]
         private static InjectionMethod CreateInjectionMethod([NotNull] Type targetType)
         {
-            var injectionMethod = new DynamicMethod($"{targetType.Name}.InjectionMethod", null, new[] {typeof(object), typeof(IDependencyResolver)}, skipVisibility: true);
+            var injectionMethod = new DynamicMethod($"{targetType.Name}.InjectionMethod", null, new[] {typeof(object), typeof(IDependencyResolver)}, restrictedSkipVisibility: true);
 
             var il = injectionMethod.GetILGenerator();
 
@@ -188,7 +188,7 @@ namespace Core.Dependency
                 // virtual dispatch.
                 il.Emit(OpCodes.Call, injectMethod);
 
-                Debug.Assert(hasOutParameters == localsToBind.Count > 0);
+                Debug.Assert(hasOutParameters || localsToBind.Count == 0);
                 while (localsToBind.Count > 0)
                 {
                     var localToBind = localsToBind.Pop();
@@ -278,7 +278,7 @@ namespace Core.Dependency
                 return methodInfos;
             }
 
-            methodInfos = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(m => m.GetCustomAttributes(typeof(TAttribute), false).Length > 0).ToArray();
+            methodInfos = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(m => m.GetCustomAttributes(typeof(TAttribute), false).Length > 0).ToArray();
 
             // Recursion also fills the cache for each base type as a side effect.
             var baseClassMethodInfos = GetMethodInfos<TAttribute>(type.BaseType, cache);

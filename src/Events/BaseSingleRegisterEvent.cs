@@ -32,9 +32,9 @@ namespace Core.Events
                 throw new ArgumentNullException(nameof(callback));
             }
 
-            // Reference comparison, unlike TryUnregister, which uses Equals; an equal but separate
-            // delegate is not reported as registered here.
-            return Listener == callback;
+            // Uses Equals like TryUnregister, so an equal but separately created delegate counts as
+            // registered.
+            return callback.Equals(Listener);
         }
 
         public void Register(TCallback callback)

@@ -10,10 +10,10 @@ namespace Core.Events.Logging
         /// </summary>
         public static void DisposeVerbosely(this BaseSingleRegisterEvent disposableEvent, string eventName, ILogger logger)
         {
-            // The event name is joined into the format text itself, so braces inside the name
-            // would be read as format items.
+            // The event name is passed as a format argument, so braces inside it are not read as
+            // format items.
             if (disposableEvent.HasRegistration)
-                logger.Warning?.LogFormat(eventName + " still has a registration.");
+                logger.Warning?.LogFormat("{0} still has a registration.", eventName);
 
             disposableEvent.Dispose();
         }
