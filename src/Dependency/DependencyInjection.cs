@@ -69,8 +69,8 @@ namespace Core.Dependency
         }
 
         /// <summary>
-        /// Emits a method taking the resolver and returning a new targetType; skipVisibility lets
-        /// it call non-public members of that type.
+        /// Emits a method taking the resolver and returning a new targetType; restrictedSkipVisibility
+        /// lets it call non-public members of that type.
         /// </summary>
         [NotNull]
         private static ConstructionMethod CreateConstructionMethod([NotNull] Type targetType)
