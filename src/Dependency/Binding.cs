@@ -26,12 +26,12 @@ namespace Core.Dependency
                     throw new ArgumentException($"{nameof(Type)} {resolveType} already bound.");
             }
 
+            // Throws when TInstance already has a lazy binding; it runs before the resolve types
+            // are added, so none are left behind.
+            container.lazyResolveTypesByBindingInstanceType.Add(typeof(TInstance), resolveTypes);
+
             foreach (Type x in resolveTypes)
                 container.lazyBindingInstanceTypeByResolveType.Add(x, typeof(TInstance));
-
-            // Throws when TInstance already has a lazy binding. Because this runs after the
-            // resolve types were added, those entries are left behind.
-            container.lazyResolveTypesByBindingInstanceType.Add(typeof(TInstance), resolveTypes);
         }
 
         /// <summary>

@@ -184,9 +184,9 @@ namespace Core.Dependency
                     }
                 }
 
-                // A plain call, not callvirt, so the exact MethodInfo found is invoked without
-                // virtual dispatch.
-                il.Emit(OpCodes.Call, injectMethod);
+                // Callvirt, so an override of a marked virtual method runs in place of the base
+                // MethodInfo found.
+                il.Emit(OpCodes.Callvirt, injectMethod);
 
                 Debug.Assert(hasOutParameters || localsToBind.Count == 0);
                 while (localsToBind.Count > 0)

@@ -226,7 +226,7 @@ namespace Core.Tests
 
             Assert.Equal(3, target.Calls.Count);
             Assert.Equal("BaseInit 42", target.Calls[0]);
-            Assert.EndsWith("Setup", target.Calls[1]);
+            Assert.Equal("Derived.Setup", target.Calls[1]);
             Assert.Equal("Init", target.Calls[2]);
         }
 
