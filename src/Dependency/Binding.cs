@@ -30,8 +30,8 @@ namespace Core.Dependency
             // are added, so none are left behind.
             container.lazyResolveTypesByBindingInstanceType.Add(typeof(TInstance), resolveTypes);
 
-            foreach (Type x in resolveTypes)
-                container.lazyBindingInstanceTypeByResolveType.Add(x, typeof(TInstance));
+            foreach (Type resolveType in resolveTypes)
+                container.lazyBindingInstanceTypeByResolveType.Add(resolveType, typeof(TInstance));
         }
 
         /// <summary>

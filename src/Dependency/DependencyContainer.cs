@@ -424,9 +424,9 @@ namespace Core.Dependency
         /// </summary>
         public DependencyContainer CreateChildContainer()
         {
-            var createChildContainer = new DependencyContainer(this);
-            children.Add(createChildContainer);
-            return createChildContainer;
+            var childContainer = new DependencyContainer(this);
+            children.Add(childContainer);
+            return childContainer;
         }
 
         /// <summary>
@@ -446,8 +446,8 @@ namespace Core.Dependency
             Type[] resolveTypes = this.lazyResolveTypesByBindingInstanceType[instanceType];
             this.lazyResolveTypesByBindingInstanceType.Remove(instanceType);
 
-            foreach (Type x in resolveTypes)
-                this.lazyBindingInstanceTypeByResolveType.Remove(x);
+            foreach (Type resolveType in resolveTypes)
+                this.lazyBindingInstanceTypeByResolveType.Remove(resolveType);
 
             // The factory is used once and then dropped, because from then on the built instance
             // is bound directly.
@@ -465,8 +465,8 @@ namespace Core.Dependency
 
             // Binding goes through Bind(Type) again, so a disposed container or a reserved type
             // would throw here.
-            foreach (Type x in resolveTypes)
-                this.Bind(x).To(instance);
+            foreach (Type resolveType in resolveTypes)
+                this.Bind(resolveType).To(instance);
 
             // This container built the instance, so it disposes it when the container itself is
             // disposed.

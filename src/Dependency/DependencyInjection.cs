@@ -30,8 +30,8 @@ namespace Core.Dependency
 
         public static void InjectDependencies([NotNull] object target, [NotNull] IDependencyResolver dependencyResolver)
         {
-            var constructMethod = GetInjectionMethod(target.GetType());
-            constructMethod.Invoke(target, dependencyResolver);
+            var injectionMethod = GetInjectionMethod(target.GetType());
+            injectionMethod.Invoke(target, dependencyResolver);
         }
 
         /// <summary>

@@ -52,16 +52,16 @@ namespace Core.States
         public IStateHandle AddState<TState>(Func<TState> activator) where TState : TBaseState
         {
             var stateHandle = new StateHandle<TState, TBaseState>(this);
-            var stateContainerHandle = new StateContainer<TState, TBaseState>(activator);
-            stateContainersByHandle.Add(stateHandle, stateContainerHandle);
+            var stateContainer = new StateContainer<TState, TBaseState>(activator);
+            stateContainersByHandle.Add(stateHandle, stateContainer);
             return stateHandle;
         }
 
         public IStateHandle<TArg0> AddState<TArg0, TState>(Func<TArg0, TState> activator) where TState : TBaseState
         {
             var stateHandle = new StateHandle<TState, TBaseState, TArg0>(this);
-            var stateContainerHandle = new StateContainer<TState, TBaseState, TArg0>(activator);
-            stateContainersByHandle.Add(stateHandle, stateContainerHandle);
+            var stateContainer = new StateContainer<TState, TBaseState, TArg0>(activator);
+            stateContainersByHandle.Add(stateHandle, stateContainer);
             return stateHandle;
         }
 
@@ -69,8 +69,8 @@ namespace Core.States
             where TState : TBaseState
         {
             var stateHandle = new StateHandle<TState, TBaseState, TArg0, TArg1>(this);
-            var stateContainerHandle = new StateContainer<TState, TBaseState, TArg0, TArg1>(activator);
-            stateContainersByHandle.Add(stateHandle, stateContainerHandle);
+            var stateContainer = new StateContainer<TState, TBaseState, TArg0, TArg1>(activator);
+            stateContainersByHandle.Add(stateHandle, stateContainer);
             return stateHandle;
         }
 
@@ -82,8 +82,8 @@ namespace Core.States
             Func<TArg0, TArg1, TArg2, TState> activator) where TState : TBaseState
         {
             var stateHandle = new StateHandle<TState, TBaseState, TArg0, TArg1, TArg2>(this);
-            var stateContainerHandle = new StateContainer<TState, TBaseState, TArg0, TArg1, TArg2>(activator);
-            stateContainersByHandle.Add(stateHandle, stateContainerHandle);
+            var stateContainer = new StateContainer<TState, TBaseState, TArg0, TArg1, TArg2>(activator);
+            stateContainersByHandle.Add(stateHandle, stateContainer);
             return stateHandle;
         }
 
@@ -91,8 +91,8 @@ namespace Core.States
             Func<TArg0, TArg1, TArg2, TArg3, TState> activator) where TState : TBaseState
         {
             var stateHandle = new StateHandle<TState, TBaseState, TArg0, TArg1, TArg2, TArg3>(this);
-            var stateContainerHandle = new StateContainer<TState, TBaseState, TArg0, TArg1, TArg2, TArg3>(activator);
-            stateContainersByHandle.Add(stateHandle, stateContainerHandle);
+            var stateContainer = new StateContainer<TState, TBaseState, TArg0, TArg1, TArg2, TArg3>(activator);
+            stateContainersByHandle.Add(stateHandle, stateContainer);
             return stateHandle;
         }
 
