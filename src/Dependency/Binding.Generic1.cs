@@ -30,7 +30,7 @@ namespace Core.Dependency
             container.ThrowIfDisposed();
             // The cast selects the TResolve key; binding a type that is already bound throws from
             // the dictionary Add.
-            container.BindInstance_Internal((TResolve)(object)instance);
+            container.BindInstance_Internal((TResolve)instance);
         }
 
         public void To<TInstance>() where TInstance : class, TResolve => Binding

@@ -29,8 +29,8 @@ namespace Core.Dependency
                 throw new ArgumentNullException(nameof(instance));
 
             container.ThrowIfDisposed();
-            container.BindInstance_Internal((TResolve1)(object)instance);
-            container.BindInstance_Internal((TResolve2)(object)instance);
+            container.BindInstance_Internal((TResolve1)instance);
+            container.BindInstance_Internal((TResolve2)instance);
         }
 
         /// <summary>

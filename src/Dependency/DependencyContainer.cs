@@ -281,8 +281,6 @@ namespace Core.Dependency
         {
             ThrowIfDisposed();
 
-            // Passes only if arg0 is not null; the second check tests the same value again.
-            ThrowIfNull(arg0, nameof(arg0));
             ThrowIfNull(arg0, nameof(arg0));
 
             using DependencyContainer child = CreateChildContainer();

@@ -148,7 +148,7 @@ namespace Core.Dependency
             {
                 Debug.Assert(injectMethod.ReturnParameter != null);
 
-                var parameters = injectMethod.GetParameters().ToArray();
+                var parameters = injectMethod.GetParameters();
 
                 // Target instance pushed first as the implicit this for the inject method call
                 // below.

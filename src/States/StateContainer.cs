@@ -27,7 +27,7 @@ namespace Core.States
 
             // Assigned before the null check, so a null from the activator leaves StateInstance
             // null and the container ready to enter again.
-            StateInstance = (TBaseState) activator();
+            StateInstance = activator();
             if (StateInstance == null)
             {
                 throw new InvalidOperationException(ActivatorCreatedNullStateInstance);
@@ -57,7 +57,7 @@ namespace Core.States
                 throw new InvalidOperationException(StateInstanceIsNotNullExceptionMessage);
             }
 
-            StateInstance = (TBaseState) activator(arg0);
+            StateInstance = activator(arg0);
             if (StateInstance == null)
             {
                 throw new InvalidOperationException(ActivatorCreatedNullStateInstance);
@@ -87,7 +87,7 @@ namespace Core.States
                 throw new InvalidOperationException(StateInstanceIsNotNullExceptionMessage);
             }
 
-            StateInstance = (TBaseState) activator(arg0, arg1);
+            StateInstance = activator(arg0, arg1);
             if (StateInstance == null)
             {
                 throw new InvalidOperationException(ActivatorCreatedNullStateInstance);
@@ -116,7 +116,7 @@ namespace Core.States
                 throw new InvalidOperationException(StateInstanceIsNotNullExceptionMessage);
             }
 
-            StateInstance = (TBaseState) activator(arg0, arg1, arg2);
+            StateInstance = activator(arg0, arg1, arg2);
             if (StateInstance == null)
             {
                 throw new InvalidOperationException(ActivatorCreatedNullStateInstance);
@@ -145,7 +145,7 @@ namespace Core.States
                 throw new InvalidOperationException(StateInstanceIsNotNullExceptionMessage);
             }
 
-            StateInstance = (TBaseState) activator(arg0, arg1, arg2, arg3);
+            StateInstance = activator(arg0, arg1, arg2, arg3);
             if (StateInstance == null)
             {
                 throw new InvalidOperationException(ActivatorCreatedNullStateInstance);

@@ -112,9 +112,7 @@ namespace Core.States
                 }
                 finally
                 {
-                    {
-                        EnterState(stateHandle);
-                    }
+                    EnterState(stateHandle);
                 }
             }
             finally
@@ -137,9 +135,7 @@ namespace Core.States
                 }
                 finally
                 {
-                    {
-                        EnterState(stateHandle, arg0);
-                    }
+                    EnterState(stateHandle, arg0);
                 }
             }
             finally
@@ -160,9 +156,7 @@ namespace Core.States
                 }
                 finally
                 {
-                    {
-                        EnterState(stateHandle, arg0, arg1);
-                    }
+                    EnterState(stateHandle, arg0, arg1);
                 }
             }
             finally
@@ -184,9 +178,7 @@ namespace Core.States
                 }
                 finally
                 {
-                    {
-                        EnterState(stateHandle, arg0, arg1, arg2, arg3);
-                    }
+                    EnterState(stateHandle, arg0, arg1, arg2, arg3);
                 }
             }
             finally
@@ -208,9 +200,7 @@ namespace Core.States
                 }
                 finally
                 {
-                    {
-                        EnterState(stateHandle, arg0, arg1, arg2);
-                    }
+                    EnterState(stateHandle, arg0, arg1, arg2);
                 }
             }
             finally

@@ -14,9 +14,7 @@ namespace Core.Collections.Scoped
 
         public static ScopedList<T> Get()
         {
-            var instance = _pool.Retrieve();
-            
-            return instance;
+            return _pool.Retrieve();
         }
 
         /// <summary>
